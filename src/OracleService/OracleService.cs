@@ -27,7 +27,7 @@ namespace Framework.OracleService
 		{
 			// Every method reads DALServiceHelper.ConnectionString, so configuration is loaded
 			// once before first use of the class.
-			DALServiceHelper.SetConnByConfig();
+			DALServiceHelper.ConnectionString=DALServiceHelper.SetConnByConfig(null);
 		}
 
 		/// <summary>
