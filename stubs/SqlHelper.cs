@@ -12,10 +12,25 @@ namespace Microsoft.SQLHelper
 			return CreateCommand(transaction.Connection, transaction, commandType, commandText, commandParameters).ExecuteNonQuery();
 		}
 
+		public static int ExecuteNonQuery(SqlConnection connection, CommandType commandType, string commandText, params SqlParameter[] commandParameters)
+		{
+			return CreateCommand(connection, null, commandType, commandText, commandParameters).ExecuteNonQuery();
+		}
+
 		public static DataTable ExecuteDataTable(SqlConnection connection, CommandType commandType, string commandText, params SqlParameter[] commandParameters)
 		{
+			return ExecuteDataTable(CreateCommand(connection, null, commandType, commandText, commandParameters));
+		}
+
+		public static DataTable ExecuteDataTable(SqlTransaction transaction, CommandType commandType, string commandText, params SqlParameter[] commandParameters)
+		{
+			return ExecuteDataTable(CreateCommand(transaction.Connection, transaction, commandType, commandText, commandParameters));
+		}
+
+		private static DataTable ExecuteDataTable(SqlCommand command)
+		{
 			DataTable table = new DataTable();
-			new SqlDataAdapter(CreateCommand(connection, null, commandType, commandText, commandParameters)).Fill(table);
+			new SqlDataAdapter(command).Fill(table);
 			return table;
 		}
 

@@ -59,6 +59,24 @@ public class SQLServiceInstanceTests
 	}
 
 	[Fact]
+	public void ExeNonQueryByParmWithoutIsTrans()
+	{
+		SQLService service = Open("nontrans");
+		Assert.Equal(1, service.ExeNonQueryByParm(CommandType.Text, "delete from nontrans where id = @id", new SqlParameter("@id", 1)));
+		Assert.Equal("bob", StandIn.Names(SQLService.Query("select * from nontrans")));
+	}
+
+	[Fact]
+	public void ExeQueryByParmWithIsTrans()
+	{
+		SQLService service = Open("intrans");
+		service.IsTrans = true;
+		service.ExeNonQuery("insert into intrans values (3, 'cy')");
+		Assert.Equal("cy", StandIn.Names(service.ExeQueryByParm(CommandType.Text, "select * from intrans where id = @id", new SqlParameter("@id", 3))));
+		service.RollbackTrans();
+	}
+
+	[Fact]
 	public void CommitTransKeepsAndRollbackTransUndoes()
 	{
 		SQLService kept = Open("units");

@@ -317,7 +317,9 @@ namespace Framework.SqlService
 			}
 			try
 			{
-				return  SqlHelper.ExecuteNonQuery( trans, commandType, commandText, commandParameters );
+				if(trans!=null)
+					return  SqlHelper.ExecuteNonQuery( trans, commandType, commandText, commandParameters );
+				return  SqlHelper.ExecuteNonQuery( conn, commandType, commandText, commandParameters );
 			}
 			catch ( Exception e )
 			{
@@ -345,6 +347,8 @@ namespace Framework.SqlService
 			}
 			try
 			{
+				if(trans!=null)
+					return SqlHelper.ExecuteDataTable(trans, commandType, commandText, commandParameters );
 				return SqlHelper.ExecuteDataTable(conn, commandType, commandText, commandParameters );
 			}
 			catch ( Exception e )
