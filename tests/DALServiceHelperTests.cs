@@ -6,8 +6,8 @@ public class DALServiceHelperTests
 	[Fact]
 	public void SetConnByConfigDecryptsThePasswordAndTakesTheDatabaseArgument()
 	{
-		Assert.Equal("server=127.0.0.1,14330;user id=sa;password=secret;database=backend", DALServiceHelper.SetConnByConfig(null));
-		Assert.Equal("server=127.0.0.1,14330;user id=sa;password=secret;database=other", DALServiceHelper.SetConnByConfig("other"));
+		Assert.Equal("server=127.0.0.1,14331;user id=sa;password=secret;database=backend", DALServiceHelper.SetConnByConfig(null));
+		Assert.Equal("server=127.0.0.1,14331;user id=sa;password=secret;database=other", DALServiceHelper.SetConnByConfig("other"));
 	}
 
 	[Fact]

@@ -10,7 +10,7 @@ public class StandIn
 {
 	public StandIn()
 	{
-		TdsServer.Start(14330, Path.Combine(Path.GetTempPath(), "backend-tests-" + Guid.NewGuid().ToString("N")));
+		TdsServer.Start(14331, Path.Combine(Path.GetTempPath(), "backend-tests-" + Guid.NewGuid().ToString("N")));
 	}
 
 	/// <summary>The name column of the rows, joined with commas.</summary>
