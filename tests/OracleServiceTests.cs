@@ -46,10 +46,16 @@ public class OracleServiceTests
 		more.Rows.Add(3, "cy");
 		OracleService.UpdateWithoutTranse(more);
 		Assert.Equal("anne,cy", StandIn.Names(OracleService.Query("select * from osave order by id")));
+		DataTable inSet = OracleService.GetBlankSet(new[] { "osave" }).Tables[0];
+		inSet.Rows.Add(6, "fay");
+		OracleService.UpdateWithTranse(inSet);
+		inSet.Rows.Add(7, "gus");
+		OracleService.UpdateWithoutTranse(inSet);
+		Assert.Equal("anne,cy,fay,gus", StandIn.Names(OracleService.Query("select * from osave order by id")));
 		DataTable failing = OracleService.GetBlankTable("osave");
 		failing.Rows.Add(4, "dee");
 		failing.Rows.Add(5, null);
 		Assert.ThrowsAny<Exception>(() => OracleService.UpdateWithTranse(failing));
-		Assert.Equal("anne,cy", StandIn.Names(OracleService.Query("select * from osave order by id")));
+		Assert.Equal("anne,cy,fay,gus", StandIn.Names(OracleService.Query("select * from osave order by id")));
 	}
 }

@@ -44,6 +44,10 @@ public class SQLServiceInstanceTests
 		table.Rows.Add(3, "cy");
 		service.ExeUpdate(table);
 		Assert.Equal("anne,cy", StandIn.Names(SQLService.Query("select * from inupdate order by id")));
+		DataTable inSet = service.GetBlankDS(new[] { "inupdate" }).Tables[0];
+		inSet.Rows.Add(4, "dee");
+		service.ExeUpdate(inSet);
+		Assert.Equal("anne,cy,dee", StandIn.Names(SQLService.Query("select * from inupdate order by id")));
 	}
 
 	[Fact]
@@ -83,10 +87,12 @@ public class SQLServiceInstanceTests
 		kept.IsTrans = true;
 		kept.ExeNonQuery("insert into units values (3, 'cy')");
 		kept.CommitTrans();
+		kept.ExeNonQuery("insert into units values (5, 'eve')");
+		kept.CommitTrans();
 		SQLService undone = new SQLService();
 		undone.IsTrans = true;
 		undone.ExeNonQuery("insert into units values (4, 'dee')");
 		undone.RollbackTrans();
-		Assert.Equal("ann,bob,cy", StandIn.Names(SQLService.Query("select * from units order by id")));
+		Assert.Equal("ann,bob,cy,eve", StandIn.Names(SQLService.Query("select * from units order by id")));
 	}
 }

@@ -70,6 +70,21 @@ public class SQLServiceTests
 	}
 
 	[Fact]
+	public void ConnectionsGoBackToThePool()
+	{
+		People("pooled");
+		// The pool holds 100 connections: one call more than that waits for one that was never closed.
+		for (int i = 0; i < 101; i++)
+		{
+			SQLService.QueryByParam("select * from pooled where id = @id", CommandType.Text, new[] { new SqlParameter("@id", 1) });
+			SQLService.RecordExistsParam("select * from pooled where id = @id", CommandType.Text, new[] { new SqlParameter("@id", 1) });
+			SQLService.GetValueByParam("select name from pooled where id = @id", new[] { new SqlParameter("@id", 1) });
+			using (SQLService service = new SQLService())
+				service.ExeQuery("select * from pooled", "pooled");
+		}
+	}
+
+	[Fact]
 	public void ExecuteNonQueryGivesRowsAffected()
 	{
 		People("affected");
@@ -86,6 +101,10 @@ public class SQLServiceTests
 		table.Rows.Add(3, "cy", 3.5);
 		SQLService.UpdateWithTranse(table);
 		Assert.Equal("anne,cy", StandIn.Names(SQLService.Query("select * from saved order by id")));
+		DataTable inSet = SQLService.GetBlankSet(new[] { "saved" }).Tables[0];
+		inSet.Rows.Add(4, "dee", null);
+		SQLService.UpdateWithTranse(inSet);
+		Assert.Equal("anne,cy,dee", StandIn.Names(SQLService.Query("select * from saved order by id")));
 	}
 
 	[Fact]
@@ -108,5 +127,9 @@ public class SQLServiceTests
 		table.Rows.Add(3, "cy", null);
 		SQLService.UpdateWithoutTranse(table);
 		Assert.Equal("ann,bob,cy", StandIn.Names(SQLService.Query("select * from plain order by id")));
+		DataTable inSet = SQLService.GetBlankSet(new[] { "plain" }).Tables[0];
+		inSet.Rows.Add(4, "dee", null);
+		SQLService.UpdateWithoutTranse(inSet);
+		Assert.Equal("ann,bob,cy,dee", StandIn.Names(SQLService.Query("select * from plain order by id")));
 	}
 }

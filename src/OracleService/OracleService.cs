@@ -304,10 +304,14 @@ namespace Framework.OracleService
 		/// </param>
 		public static void UpdateWithTranse(System.Data.DataTable table)
 		{
-			System.Data.DataSet set=new DataSet();
-			// A table that already belongs to another DataSet cannot be added, so this throws for
-			// such tables.
-			set.Tables.Add(table);
+			// A table that already belongs to a DataSet is saved through that DataSet, since it
+			// cannot be added to another one.
+			System.Data.DataSet set=table.DataSet;
+			if (set==null)
+			{
+				set=new DataSet();
+				set.Tables.Add(table);
+			}
 			UpdateWithTranse(set);
 		}		
 		/// <summary>
@@ -366,10 +370,14 @@ namespace Framework.OracleService
 		/// </param>
 		public static void UpdateWithoutTranse(System.Data.DataTable table)
 		{
-			System.Data.DataSet set=new DataSet();
-			// Same rule as the transactional overload: the table must not already belong to a
-			// DataSet.
-			set.Tables.Add(table);
+			// Same rule as the transactional overload: a table that already belongs to a DataSet
+			// is saved through that DataSet.
+			System.Data.DataSet set=table.DataSet;
+			if (set==null)
+			{
+				set=new DataSet();
+				set.Tables.Add(table);
+			}
 			UpdateWithoutTranse(set);
 		}
 		/// <summary>

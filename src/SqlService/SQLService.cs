@@ -9,7 +9,7 @@ namespace Framework.SqlService
 	/// <summary>
 	/// SQLService 的摘要说明。
 	/// </summary>
-	public class SQLService
+	public class SQLService : IDisposable
 	{
 		#region 0实例化SQL,创建默认的SQL连接
 		/// <summary>
@@ -261,8 +261,13 @@ namespace Framework.SqlService
 		/// </summary>		
 		public void ExeUpdate( DataTable table )
 		{
-			DataSet ds = new DataSet();
-			ds.Tables.Add( table );
+			// 已属于某个DataSet的表不能再加入新的DataSet，随它所在的DataSet一起更新
+			DataSet ds = table.DataSet;
+			if( ds == null )
+			{
+				ds = new DataSet();
+				ds.Tables.Add( table );
+			}
 			this.ExeUpdate( ds );
 		}
 		#endregion
@@ -391,6 +396,7 @@ namespace Framework.SqlService
 					try
 					{
 						trans.Commit();
+						trans = null;
 					}
 					catch ( Exception e )
 					{
@@ -401,6 +407,14 @@ namespace Framework.SqlService
 			}
 		}
 		#endregion
+
+		/// <summary>
+		/// 关闭构造时打开的连接
+		/// </summary>
+		public void Dispose()
+		{
+			conn.Close();
+		}
 
 		
 		/// <summary>
@@ -611,6 +625,10 @@ public static System.Data.DataTable QueryByParam(  string sql, string database,C
 			{
 				throw E;
 			}
+			finally
+			{
+				conn.Close();
+			}
 }
 
 
@@ -652,6 +670,10 @@ public static bool RecordExistsParam(  string sql,string database,CommandType cm
 			{
 				throw E;
 			}
+			finally
+			{
+				conn.Close();
+			}
 }
 
 
@@ -690,8 +712,13 @@ public static void UpdateWithTranse( DataTable table)
 
 public static void UpdateWithTranse( DataTable table, string database)
 {
-			DataSet ds = new DataSet();
-			ds.Tables.Add(table);
+			// 已属于某个DataSet的表不能再加入新的DataSet，随它所在的DataSet一起更新
+			DataSet ds = table.DataSet;
+			if(ds == null)
+			{
+				ds = new DataSet();
+				ds.Tables.Add(table);
+			}
 			UpdateWithTranse(ds,database);
 }
 
@@ -744,8 +771,13 @@ public static void UpdateWithoutTranse( DataTable table)
 }	
 public static void UpdateWithoutTranse( DataTable table, string database)
 {
-			DataSet ds = new DataSet();
-			ds.Tables.Add(table);
+			// 已属于某个DataSet的表不能再加入新的DataSet，随它所在的DataSet一起更新
+			DataSet ds = table.DataSet;
+			if(ds == null)
+			{
+				ds = new DataSet();
+				ds.Tables.Add(table);
+			}
 			UpdateWithoutTranse(ds,database);
 }
 
@@ -857,6 +889,10 @@ public static string GetValueByParam( string sql,string database,System.Data.Sql
 			catch( Exception E)
 			{
 				throw E;
+			}
+			finally
+			{
+				conn.Close();
 			}
 }
 	}
