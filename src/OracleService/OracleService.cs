@@ -81,8 +81,8 @@ namespace Framework.OracleService
 					if (tableName!=null && tableName!="")
 					{
 						String sqlStr=BuildSchemaSql(tableName);
-						OracleDataAdapter myOleDbDataAdapter=new OracleDataAdapter(sqlStr,conn);
-						myOleDbDataAdapter.Fill(ds,tableName);
+						OracleDataAdapter myOracleDataAdapter=new OracleDataAdapter(sqlStr,conn);
+						myOracleDataAdapter.Fill(ds,tableName);
 					}
 				}
 			}
@@ -117,8 +117,8 @@ namespace Framework.OracleService
                 conn.Open();
                 //取得表构架
                 String sqlStr = BuildSchemaSql(tableName);
-                OracleDataAdapter myOleDbDataAdapter = new OracleDataAdapter(sqlStr, conn);
-                myOleDbDataAdapter.Fill(dt);
+                OracleDataAdapter myOracleDataAdapter = new OracleDataAdapter(sqlStr, conn);
+                myOracleDataAdapter.Fill(dt);
             }
             catch (Exception)
             {
@@ -150,8 +150,8 @@ namespace Framework.OracleService
 				{
                     return;
 				}
-				OracleDataAdapter myOleDbDataAdapter=new OracleDataAdapter(sql,conn);
-				myOleDbDataAdapter.Fill(ds,tableName);
+				OracleDataAdapter myOracleDataAdapter=new OracleDataAdapter(sql,conn);
+				myOracleDataAdapter.Fill(ds,tableName);
 			}
 			catch(Exception)
 			{
@@ -204,9 +204,9 @@ namespace Framework.OracleService
 			try
 			{
 				conn.Open();
-				OracleDataAdapter myOleDbDataAdapter=new OracleDataAdapter(sql,conn);
+				OracleDataAdapter myOracleDataAdapter=new OracleDataAdapter(sql,conn);
 				DataTable dt=new DataTable(tableName);
-				myOleDbDataAdapter.Fill(dt);
+				myOracleDataAdapter.Fill(dt);
 				return dt;
 			}
 			catch(Exception)
@@ -236,8 +236,8 @@ namespace Framework.OracleService
 			try
 			{
 				conn.Open();
-				OracleCommand myOleDbCommand=new OracleCommand(sql,conn);
-				return myOleDbCommand.ExecuteNonQuery();
+				OracleCommand myOracleCommand=new OracleCommand(sql,conn);
+				return myOracleCommand.ExecuteNonQuery();
 			}
 			catch(Exception)
 			{
@@ -276,12 +276,12 @@ namespace Framework.OracleService
 					// tableNameArray must be at least as long as sqlArray, or indexing throws
 					// partway and the tables already filled are lost with the exception.
 					string tableName=tableNameArray[i];
-					OracleDataAdapter myOleDbDataAdapter=new OracleDataAdapter(sql,conn);
+					OracleDataAdapter myOracleDataAdapter=new OracleDataAdapter(sql,conn);
 					DataTable table=new DataTable(tableName);
 					// Fill creates or reuses the named table in ds; the DataTable built on the
 					// line above is not added to the DataSet. Two entries with the same name
 					// append into one table.
-					myOleDbDataAdapter.Fill(ds,tableName);
+					myOracleDataAdapter.Fill(ds,tableName);
 				}
 				return ds;
 			}
@@ -335,16 +335,16 @@ namespace Framework.OracleService
 					// TableName must pass the identifier pattern, since it is used to build the
 					// select the command builder reads.
 					string tableName=table.TableName;
-					OracleDataAdapter myOledbDataAdapter=new OracleDataAdapter
+					OracleDataAdapter myOracleDataAdapter=new OracleDataAdapter
 						(BuildSchemaSql(tableName),conn);
                     //Oracle事务：
-                    myOledbDataAdapter.SelectCommand.Transaction=trans;
-                    OracleCommandBuilder myOledbCommandBuilder=new OracleCommandBuilder(myOledbDataAdapter);
+                    myOracleDataAdapter.SelectCommand.Transaction=trans;
+                    OracleCommandBuilder myOracleCommandBuilder=new OracleCommandBuilder(myOracleDataAdapter);
 					// The command builder registered above derives INSERT/UPDATE/DELETE from the
 					// schema select, so the select must carry the transaction. Rows are sent per
 					// table in DataSet order, so parent tables must come before children. Any
 					// failure rolls back every table.
-					myOledbDataAdapter.Update(table);
+					myOracleDataAdapter.Update(table);
 				}
                 trans.Commit();
 			}
@@ -397,12 +397,12 @@ namespace Framework.OracleService
 				{
 					DataTable table=ds.Tables[i];
 					string tableName=table.TableName;
-					OracleDataAdapter myOledbDataAdapter=new OracleDataAdapter
+					OracleDataAdapter myOracleDataAdapter=new OracleDataAdapter
 						(BuildSchemaSql(tableName),conn);
-                    OracleCommandBuilder myOledbCommandBuilder=new OracleCommandBuilder(myOledbDataAdapter);
+                    OracleCommandBuilder myOracleCommandBuilder=new OracleCommandBuilder(myOracleDataAdapter);
 					// Each table is saved on its own; a failure in a later table leaves earlier
 					// tables, and rows already sent in the failing one, written to the database.
-					myOledbDataAdapter.Update(table);
+					myOracleDataAdapter.Update(table);
 				}
 			}
 			catch(Exception)
