@@ -39,7 +39,7 @@ namespace Framework.DalServiceHelper
 			if ( dbConn_userid == null)
 				dbConn_userid = "sa" ;
 			if(dbConn_pwd_encrypt != null && 
-				dbConn_pwd_encrypt.ToString() == "true" &&
+				dbConn_pwd_encrypt == "true" &&
 				dbConn_password != null )
 			{
 				dbConn_password = SysBlack.Decrypt( dbConn_password );				
@@ -67,7 +67,7 @@ namespace Framework.DalServiceHelper
 			string dbpoolcontion = string.Empty; //连接池参数拼字符串
 
 			string dbConn_IsPooling = System.Configuration.ConfigurationSettings.AppSettings["IsPooling"];
-			if (dbConn_IsPooling.ToString().Trim() == "true")
+			if (dbConn_IsPooling.Trim() == "true")
 			{
 				dbpoolcontion = ";Pooling='true';Connection Reset='false';Enlist='true'";
 			}
@@ -77,7 +77,7 @@ namespace Framework.DalServiceHelper
 			string dbConn_MaxPoolSize = System.Configuration.ConfigurationSettings.AppSettings["dbConn_MaxPoolSize"];
 			string dbConn_LifeTime = System.Configuration.ConfigurationSettings.AppSettings["dbConn_LifeTime"];
 
-			if (dbConn_IsConnParam.ToString().Trim() == "true")
+			if (dbConn_IsConnParam.Trim() == "true")
 			{
 				str_poolcontion = ";Connection Lifetime=" + dbConn_LifeTime + ";Min Pool Size="+ dbConn_MinPoolSize +";Max Pool Size=" + dbConn_MaxPoolSize;
 			}

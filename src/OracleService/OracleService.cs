@@ -277,10 +277,8 @@ namespace Framework.OracleService
 					// partway and the tables already filled are lost with the exception.
 					string tableName=tableNameArray[i];
 					OracleDataAdapter myOracleDataAdapter=new OracleDataAdapter(sql,conn);
-					DataTable table=new DataTable(tableName);
-					// Fill creates or reuses the named table in ds; the DataTable built on the
-					// line above is not added to the DataSet. Two entries with the same name
-					// append into one table.
+					// Fill creates or reuses the named table in ds; two entries with the same
+					// name append into one table.
 					myOracleDataAdapter.Fill(ds,tableName);
 				}
 				return ds;

@@ -200,7 +200,6 @@ namespace Framework.SqlService
 					string tableName = tableNameArray[i];
 
 					SqlDataAdapter dataAdp = new SqlDataAdapter( sql, conn );
-					DataTable dt = new DataTable( tableName );
 
 					if(trans!=null)
 						dataAdp.SelectCommand.Transaction=trans;
@@ -566,7 +565,7 @@ public static System.Data.DataTable Query( string sql, string tableName, string 
 			}
 			catch( Exception E)
 			{
-				throw new Exception(E.Message.ToString());
+				throw new Exception(E.Message);
 			}
 			finally
 			{
@@ -592,7 +591,6 @@ public static System.Data.DataSet Query( string[] sqlArray, string[] tableNameAr
 					string tableName = tableNameArray[i];
 
 					SqlDataAdapter Data_adap = new SqlDataAdapter(sql,conn);
-					DataTable myTable = new DataTable(tableName);
 					Data_adap.Fill(myDataSet, tableName);
 				}
 				
@@ -600,7 +598,7 @@ public static System.Data.DataSet Query( string[] sqlArray, string[] tableNameAr
 			}
 			catch( Exception E)
 			{
-				throw new Exception(E.Message.ToString());
+				throw new Exception(E.Message);
 			}
 			finally
 			{
