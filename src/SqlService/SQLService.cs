@@ -54,7 +54,7 @@ namespace Framework.SqlService
 		/// <summary>
 		/// 返回空DataTable
 		/// </summary>
-		/// <param name="str_tableName">表名称</param>
+		/// <param name="tableName">表名称</param>
 		/// <returns>返回空DataTable</returns>
 		/// 
 		public DataTable GetBlankDT( string tableName )
@@ -177,8 +177,8 @@ namespace Framework.SqlService
 		/// 给定一个SQL，返回一个DataSet,并开启事物 
 		/// 一定要传数组，有事物必须是数组
 		/// </summary>
-		/// <param name="sql">SQL语句</param>
-		/// <param name="tableName">DataTable表的名字</param>
+		/// <param name="sqlArray">SQL语句</param>
+		/// <param name="tableNameArray">DataTable表的名字</param>
 		/// <returns>DataSet对象</returns>
 		public DataSet ExeQuery( string[] sqlArray, string[] tableNameArray ) 
 		{ 
